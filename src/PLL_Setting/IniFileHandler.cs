@@ -116,6 +116,49 @@ namespace PLL_Setting
             SaveLists();
         }
 
+        /// <summary>
+        /// Puts the Easy Timing Gen page's timing into SVOIni; WriteSVOIniKey saves it.
+        /// </summary>
+        public void SetFromNvVideoTiming(NvVideoTiming timing, VideoView view)
+        {
+            SVOIni.INIKEY_PICWIDTH = $"{view.ValidWidth}";
+            SVOIni.INIKEY_PICHEIGHT = $"{view.ValidHeight}";
+            SVOIni.INIKEY_VSYNC = $"{view.VSync}";
+            SVOIni.INIKEY_HSYNC = $"{view.HSync}";
+            SVOIni.INIKEY_VBP = $"{view.VBackPorch}";
+            SVOIni.INIKEY_VFP = $"{view.VFrontPorch}";
+            SVOIni.INIKEY_HBP = $"{view.HBackPorch}";
+            SVOIni.INIKEY_HFP = $"{view.HFrontPorch}";
+
+            SVOIni.INIKEY_VSSP = $"{timing.VSSP}";
+            SVOIni.INIKEY_HSSP = $"{timing.HSSP}";
+            SVOIni.INIKEY_HSIP = $"{timing.HSIP}";
+            SVOIni.INIKEY_HSPP = $"{timing.HSPP}";
+            SVOIni.INIKEY_HSPR = $"{timing.HSPR}";
+            SVOIni.INIKEY_DESP = $"{timing.DESP}";
+            SVOIni.INIKEY_DEIP = $"{timing.DEIP}";
+            SVOIni.INIKEY_VSPP = $"{timing.VSPP}";
+            SVOIni.INIKEY_DEPP = $"{timing.DEPP}";
+            SVOIni.INIKEY_DEPR = $"{timing.DEPR}";
+
+            SVOIni.INIKEY_MIPI_PIXEL_FORMAT = $"{timing.PIXEL_FORMAT}";
+            // The page reads the lane count back as an index into {1, 2, 3, 4}.
+            SVOIni.INIKEY_MIPI_LANECOUNT = $"{timing.LANE_COUNT - 1}";
+            // The rate the registers were computed with.
+            SVOIni.INIKEY_MIPI_DATA_RATE = $"{timing.CLOCK_FREQ}";
+            SVOIni.INIKEY_MIPI_DATA_RATE_GENERATED = $"{timing.TMP_CALCULATED_TX_CLOCK_FREQ}";
+            SVOIni.INIKEY_TARGET_FPS = $"{timing.TARGET_FPS}";
+        }
+
+        /// <summary>
+        /// Writes SVOIni's keys into the file; the lists and every other key stay as they are.
+        /// </summary>
+        public void WriteSVOIniKey()
+        {
+            WriteKeys(GetSection(iniData, Constants.INI_SESSION_NAME), typeof(IniConstants), SVOIni, "");
+            WriteIni(filePath, iniData);
+        }
+
         private void AddEntry(string name, Guid id, double frequency, PLLValues values)
         {
             lists[name].Add((id, frequency, values));
