@@ -161,7 +161,7 @@ internal partial class EasyTimingGenViewModel : ObservableObject
         InputPorchRight = sVOIni.INIKEY_HFP;
         InputTargetFPS = sVOIni.INIKEY_TARGET_FPS;
 
-        // Status is set only after all Input fields are assigned. Until then it stays NONE, so the
+        // Status is set only after all Input fields are assigned. Until then it stays INITIALIZING, so the
         // change handlers firing during loading do not start a background calculation; one update
         // runs at the end.
         Status = Status.STANDBY;
@@ -171,12 +171,12 @@ internal partial class EasyTimingGenViewModel : ObservableObject
 
     #region Private Methods
     /// <summary>
-    /// The sort is started only from NONE and moves to STANDBY, then FINALIZING when done, so it
+    /// The sort is started only from INITIALIZING and moves to STANDBY, then FINALIZING when done, so it
     /// runs at most once.
     /// </summary>
     private void AsyncIniSort()
     {
-        if (SortStatus == Status.NONE)
+        if (SortStatus == Status.INITIALIZING)
         {
             SortStatus = Status.STANDBY;
             _ = AsyncIniSortTask();
@@ -283,12 +283,12 @@ internal partial class EasyTimingGenViewModel : ObservableObject
         ValidHeight = tmp.ValidHeight;
     }
     /// <summary>
-    /// Calculation is skipped while Status is NONE, which covers the constructor before loading
+    /// Calculation is skipped while Status is INITIALIZING, which covers the constructor before loading
     /// finishes.
     /// </summary>
     private void VideoViewUpdate()
     {
-        if (Status != Status.NONE)
+        if (Status != Status.INITIALIZING)
         {
             _ = VideoViewUpdateTask();
         }

@@ -43,6 +43,7 @@ namespace PLL_Setting
         protected override void OnClosed(EventArgs e)
         {
             base.OnClosed(e);
+            CloseWindows();
         }
         public void CloseWindows()
         {

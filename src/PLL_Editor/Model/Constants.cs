@@ -35,6 +35,7 @@ namespace PLL_Editor.Model
     {
         VCLKM,
         VCLK,
-        TXCLK
+        TXCLK,
+        VCLKMU
     };
 }
