@@ -142,8 +142,7 @@ namespace PLL_Setting
             SVOIni.INIKEY_DEPR = $"{timing.DEPR}";
 
             SVOIni.INIKEY_MIPI_PIXEL_FORMAT = $"{timing.PIXEL_FORMAT}";
-            // The page reads the lane count back as an index into {1, 2, 3, 4}.
-            SVOIni.INIKEY_MIPI_LANECOUNT = $"{timing.LANE_COUNT - 1}";
+            SVOIni.INIKEY_MIPI_LANECOUNT = $"{timing.LANE_COUNT}";
             // The rate the registers were computed with.
             SVOIni.INIKEY_MIPI_DATA_RATE = $"{timing.CLOCK_FREQ}";
             SVOIni.INIKEY_MIPI_DATA_RATE_GENERATED = $"{timing.TMP_CALCULATED_TX_CLOCK_FREQ}";

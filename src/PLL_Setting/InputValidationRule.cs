@@ -41,9 +41,9 @@ namespace PLL_Setting
                 return new ValidationResult(false, "値が範囲外です");
             }
 
-            // Rejects a value whose thousandfold is not whole in float arithmetic, so more than
-            // three decimals fail.
-            if ((int)(floatValue * 1000) != floatValue * 1000)
+            // Rejects a value that rounding to three decimals changes, so more than three decimals
+            // fail.
+            if ((float)Math.Round(floatValue, 3) != floatValue)
             {
                 return new ValidationResult(false, "値は小数点3桁以内にしてください");
             }

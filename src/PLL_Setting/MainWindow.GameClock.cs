@@ -116,10 +116,9 @@ internal partial class EasyTimingGenViewModel : ObservableObject
 
         if (null != sVOIni.INIKEY_MIPI_LANECOUNT)
         {
-            // Same float-then-truncate rule for lane count, used as an index into LaneCount, so a
-            // stored 1 selects two lanes and a stored 2 selects three. A missing key falls back to
-            // the value 2 directly, not the index.
-            SelectedLaneCountValue = LaneCount[(int)float.Parse(sVOIni.INIKEY_MIPI_LANECOUNT)];
+            // Same float-then-truncate rule for lane count, which is stored as the count itself. A
+            // missing key falls back to two lanes.
+            SelectedLaneCountValue = (int)float.Parse(sVOIni.INIKEY_MIPI_LANECOUNT);
         }
         else
         {

@@ -87,8 +87,8 @@ namespace PLL_Setting
             if(double.TryParse(item, out double value))
             {
                 // Accepts 200 to 1200 with at most three decimals, for example 250.125 passes
-                // because 250125 is whole, while 250.1255 fails.
-                if(value >= 200 && value <= 1200 && ((int)(value * 1000)) == (value * 1000))
+                // because rounding to three decimals keeps it, while 250.1255 fails.
+                if(value >= 200 && value <= 1200 && Math.Round(value, 3) == value)
                     return true;
                 else
                     return false;

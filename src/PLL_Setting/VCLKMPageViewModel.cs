@@ -87,7 +87,7 @@ namespace PLL_Setting
             {
                 // Accepts 1 to 1200 with at most three decimals, for example 1.005 passes and
                 // 1.0005 fails.
-                if (value >= 1 && value <= 1200 && ((int)(value * 1000)) == (value * 1000))
+                if (value >= 1 && value <= 1200 && Math.Round(value, 3) == value)
                     return true;
                 else
                     return false;

@@ -99,7 +99,7 @@ namespace PLL_Setting
             if (double.TryParse(item, out double number))
             {
                 // 正常な値かどうか
-                if (number >= 1 && number <= 1200 && ((int)(number * 1000)) == number * 1000)
+                if (number >= 1 && number <= 1200 && Math.Round(number, 3) == number)
                 {
                     // Accepts 1 to 1200 with at most three decimals, e.g. 148.5 but not 148.5005;
                     // these literals, not MaxInputValue or MinInputValue, set the range.

@@ -50,12 +50,12 @@ namespace PLL_Setting
                     VCLKM_SVSList.Insert(0, newVCLKM);
                     MainWindow.iniFileHandler.AddItem(newVCLKM);
                     // Shows the warning whenever the stored frequency times eight differs from the
-                    // entered value; the message shows the input, an arrow, then the stored value.
+                    // entered value; the message shows the input, an arrow, then the reached bitrate.
                     if (double.Parse(args.ToString()) != (newVCLKM.Frequency * 8))
                     {
                         ContentDialog msgbox = new();
                         msgbox.Title = (string)Application.Current.FindResource("MSG_ERR_GENERATE_FAILED_TITLE");
-                        msgbox.Content = (string)Application.Current.FindResource("MSG_ERR_GENERATE_FAILED_DESCRIPTION") + "\n" + args.ToString() + "→" + newVCLKM.Frequency.ToString();
+                        msgbox.Content = (string)Application.Current.FindResource("MSG_ERR_GENERATE_FAILED_DESCRIPTION") + "\n" + args.ToString() + "→" + newVCLKM.Bitrate.ToString();
                         msgbox.CloseButtonText = (string)Application.Current.FindResource("MSG_BUTTON_OK");
                         msgbox.ShowAsync();
 
@@ -83,9 +83,9 @@ namespace PLL_Setting
         {
             if (double.TryParse(item, out var value))
             {
-                // Accepts only 8 to 9600 with at most three decimals: the value times 1000 must be
-                // whole, so 100.125 (100125) passes and 100.1255 fails.
-                if (value >= 8 && value <= 9600 && (int)(value * 1000.0) == (value * 1000.0))
+                // Accepts only 8 to 9600 with at most three decimals: rounding to three decimals
+                // must keep the value, so 100.125 passes and 100.1255 fails.
+                if (value >= 8 && value <= 9600 && Math.Round(value, 3) == value)
                 {
                     return true;
                 }

@@ -82,9 +82,9 @@ namespace PLL_Setting
                 // Bounds are inclusive: 80 and 200 pass, 79.999 fails.
                 if (v >= Constants.MINIMAM_FREQENCY_VCLK && v <= Constants.MAXIMAM_FREQENCY_VCLK)
                 {
-                    // Allows at most three decimal places: 100.125 × 1000 = 100125 passes, but
-                    // 100.1255 does not.
-                    if ((int)(v * 1000) == (v * 1000))
+                    // Allows at most three decimal places: rounding keeps 100.125, so it passes, but
+                    // not 100.1255.
+                    if (Math.Round(v, 3) == v)
                     {
                         return true;
                     }

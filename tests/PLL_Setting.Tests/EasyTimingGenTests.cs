@@ -38,7 +38,7 @@ namespace PLL_Setting.Tests
                           saved.INIKEY_VBP, saved.INIKEY_VFP, saved.INIKEY_HBP, saved.INIKEY_HFP));
             Assert.Equal(60, float.Parse(saved.INIKEY_TARGET_FPS!));
             Assert.Equal(0, (int)float.Parse(saved.INIKEY_MIPI_PIXEL_FORMAT!));
-            Assert.Equal(4, new[] { 1, 2, 3, 4 }[(int)float.Parse(saved.INIKEY_MIPI_LANECOUNT!)]);
+            Assert.Equal(4, (int)float.Parse(saved.INIKEY_MIPI_LANECOUNT!));
             Assert.Equal((float)timing.CLOCK_FREQ, float.Parse(saved.INIKEY_MIPI_DATA_RATE!));
             Assert.Equal(($"{timing.VSSP}", $"{timing.VSPP}", $"{timing.DESP}", $"{timing.DEIP}"),
                          (saved.INIKEY_VSSP, saved.INIKEY_VSPP, saved.INIKEY_DESP, saved.INIKEY_DEIP));
@@ -51,6 +51,14 @@ namespace PLL_Setting.Tests
             Assert.Null(timing.GenPLL);
             Assert.Equal(1188, timing.CLOCK_FREQ);
             Assert.Equal(1188 / 8.0 * 1e6 / (1060 + 274540), timing.TMP_CALCULATED_FPS, 9);
+        }
+
+        [Fact]
+        public void ThreeLanesStretchTheWholeLine()
+        {
+            // Sync, porches and width all take 4 / 3 characters a pixel: 1060 * 4 / 3 = 1413.33.
+            NvVideoTiming timing = new(1188, 1000, 500, 60, 0, 3, 2, 10, 10, 8, 20, 30);
+            Assert.Equal(1413, timing.VSSP);
         }
 
         [Fact]

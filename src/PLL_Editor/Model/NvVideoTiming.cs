@@ -143,8 +143,7 @@ namespace PLL_Editor.Model
 
             double characterCount;
             double characterCountUnit;
-            // With a zero lane count, the integer division in the else branch throws
-            // DivideByZeroException.
+            // With a zero lane count both counts are infinite.
             if (pixel_format == 1)
             {
                 characterCount = (double)6 / mipi_rane;
@@ -153,7 +152,7 @@ namespace PLL_Editor.Model
             else
             {
                 characterCount = (double)4 / mipi_rane;
-                characterCountUnit = 4 / mipi_rane - 1;
+                characterCountUnit = characterCount - (double)1;
             }
             // Line length in characters. With format 0 on four lanes it reduces to hsync + hbp +
             // width + hfp.

@@ -130,9 +130,9 @@ namespace PLL_Editor.Model
 
             //周波数の誤差を減らしたい
             last_val.Sort((n, n1) => { return n.cpm.CompareTo(n1.cpm); });
-            // Entries are tried in order of rising error. The check below can still reject the
-            // best ones.
-            last_val.Sort((n, n1) => { return n.errorFreq.CompareTo(n1.errorFreq); });
+            // Entries are tried in order of rising error, then rising CPM. The check below can
+            // still reject the best ones.
+            last_val.Sort((n, n1) => { return n.errorFreq != n1.errorFreq ? n.errorFreq.CompareTo(n1.errorFreq) : n.cpm.CompareTo(n1.cpm); });
 
             foreach ((double errFreq, int cpm, int mDiv, int nDiv, int preOut) in last_val)
             {
@@ -244,7 +244,7 @@ namespace PLL_Editor.Model
 
             //周波数の誤差が小さい→CPMの値が小さい　とソート
             last_val.Sort((n, n1) => { return n.cpm.CompareTo(n1.cpm); });
-            last_val.Sort((n, n1) => { return n.errorFreq.CompareTo(n1.errorFreq); });
+            last_val.Sort((n, n1) => { return n.errorFreq != n1.errorFreq ? n.errorFreq.CompareTo(n1.errorFreq) : n.cpm.CompareTo(n1.cpm); });
 
             foreach ((double errFreq, int cpm, int mDiv, int nDiv, int preOut) in last_val)
             {
@@ -360,7 +360,7 @@ namespace PLL_Editor.Model
 
             //周波数の誤差が小さい→CPMの値が小さい　とソート
             last_val.Sort((n, n1) => { return n.cpm.CompareTo(n1.cpm); });
-            last_val.Sort((n, n1) => { return n.errorFreq.CompareTo(n1.errorFreq); });
+            last_val.Sort((n, n1) => { return n.errorFreq != n1.errorFreq ? n.errorFreq.CompareTo(n1.errorFreq) : n.cpm.CompareTo(n1.cpm); });
 
             foreach ((double errFreq, int cpm, int mDiv, int nDiv, int preOut) in last_val)
             {
