@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 
 namespace PLL_Editor.Model
 {
@@ -130,9 +131,9 @@ namespace PLL_Editor.Model
 
             //周波数の誤差を減らしたい
             last_val.Sort((n, n1) => { return n.cpm.CompareTo(n1.cpm); });
-            // Entries are tried in order of rising error, then rising CPM. The check below can
-            // still reject the best ones.
-            last_val.Sort((n, n1) => { return n.errorFreq != n1.errorFreq ? n.errorFreq.CompareTo(n1.errorFreq) : n.cpm.CompareTo(n1.cpm); });
+            // Entries are tried in order of rising error, then rising CPM, since OrderBy keeps the
+            // CPM order of equal errors. The check below can still reject the best ones.
+            last_val = last_val.OrderBy(n => n.errorFreq).ToList();
 
             foreach ((double errFreq, int cpm, int mDiv, int nDiv, int preOut) in last_val)
             {
@@ -244,7 +245,7 @@ namespace PLL_Editor.Model
 
             //周波数の誤差が小さい→CPMの値が小さい　とソート
             last_val.Sort((n, n1) => { return n.cpm.CompareTo(n1.cpm); });
-            last_val.Sort((n, n1) => { return n.errorFreq != n1.errorFreq ? n.errorFreq.CompareTo(n1.errorFreq) : n.cpm.CompareTo(n1.cpm); });
+            last_val = last_val.OrderBy(n => n.errorFreq).ToList();
 
             foreach ((double errFreq, int cpm, int mDiv, int nDiv, int preOut) in last_val)
             {
@@ -360,7 +361,7 @@ namespace PLL_Editor.Model
 
             //周波数の誤差が小さい→CPMの値が小さい　とソート
             last_val.Sort((n, n1) => { return n.cpm.CompareTo(n1.cpm); });
-            last_val.Sort((n, n1) => { return n.errorFreq != n1.errorFreq ? n.errorFreq.CompareTo(n1.errorFreq) : n.cpm.CompareTo(n1.cpm); });
+            last_val = last_val.OrderBy(n => n.errorFreq).ToList();
 
             foreach ((double errFreq, int cpm, int mDiv, int nDiv, int preOut) in last_val)
             {
