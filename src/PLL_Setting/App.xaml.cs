@@ -33,11 +33,11 @@ namespace PLL_Setting
                     "Resources/StringResource.en.xaml", UriKind.Relative);
             }
 
-            //fpsを指定する
-            double fps = 0;
+            //周波数を指定する
+            double frequency = 0;
 
             //pllを指定したのが何か確認する。0:vclkm, 1:vclk
-            int fu = 0;
+            int pllType = 0;
 
             //resourceDictionaryを指定する
             App.resourceDictionary = resourceDictionary;
@@ -48,31 +48,29 @@ namespace PLL_Setting
             // exits.
             if (e.Args.Length >= 2)
             {
-                if (int.TryParse(e.Args[0], out fu))
+                if (int.TryParse(e.Args[0], out pllType))
                 {
                     // Parsing follows the current culture, so the decimal separator depends on the
                     // system locale.
-                    if (double.TryParse(e.Args[1], out fps))
+                    if (double.TryParse(e.Args[1], out frequency))
                     {
 
                         //現在のPLLの設定状態を確認
-                        //pllの設定ファイルを開くかの確認
-                        bool fileCheck = File.Exists($@"./SVMctl.ini");
                         // The settings file path is relative to the current directory.
-                        string iniFilePath = Path.GetFullPath(@"./SVMctl.ini");
+                        string iniFilePath = Path.GetFullPath(Constants.SVM_INI_FILE_PATH);
 
                         IniFileHandlerSVM iniFileHandlerSVM = new(iniFilePath);
 
-                        writeConsole(fps + "");
-                        writeConsole(iniFilePath + "");
+                        writeConsole(frequency + "");
+                        writeConsole(iniFilePath);
 
-                        switch (fu)
+                        switch (pllType)
                         {
                             case 0:
-                                VCLKMItem vclkm = new(fps);
+                                VCLKMItem vclkm = new(frequency);
                                 // OK only when the achieved frequency, truncated to three
                                 // decimals, equals the argument exactly.
-                                if (fps != vclkm.Frequency)
+                                if (frequency != vclkm.Frequency)
                                 {
                                     writeConsole("NG");
                                     writeConsole($"actual: {vclkm.Frequency}");
@@ -94,8 +92,8 @@ namespace PLL_Setting
                                 break;
 
                             case 1:
-                                VCLKItem vclk = new(fps);
-                                if (fps != vclk.Frequency)
+                                VCLKItem vclk = new(frequency);
+                                if (frequency != vclk.Frequency)
                                 {
                                     writeConsole("NG");
                                     writeConsole($"actual: {vclk.Frequency}");
@@ -139,9 +137,9 @@ namespace PLL_Setting
             }
 
             //カレントディレクトリにファイルがあったらのファイル
-            if (File.Exists(@"./SVOgenerator.svo"))
+            if (File.Exists(Constants.INI_FILE_PATH))
             {
-                string defaultFilePath = Path.GetFullPath(@"./SVOgenerator.svo");
+                string defaultFilePath = Path.GetFullPath(Constants.INI_FILE_PATH);
 
                 MainWindow mainWindow = new MainWindow(defaultFilePath);
                 mainWindow.Show();
