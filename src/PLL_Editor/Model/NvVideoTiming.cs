@@ -29,16 +29,16 @@ namespace PLL_Editor.Model
         /// <summary>
         /// パラメータを指定する場合はこのコンストラクタを使用する
         /// </summary>
-        public NvVideoTiming(int active_width, int active_height, float input_fps, int pixel_format, int mipi_rane, int vsync, int hsync, int vbp, int vfp, int hbp, int hfp)
+        public NvVideoTiming(int active_width, int active_height, float input_fps, int pixel_format, int lane_count, int vsync, int hsync, int vbp, int vfp, int hbp, int hfp)
         {
             this.ACTIVE_WIDTH = active_width;
             this.ACTIVE_HEIGHT = active_height;
             this.PIXEL_FORMAT = pixel_format;
             this.TARGET_FPS = input_fps;
-            this.LANE_COUNT = mipi_rane;
+            this.LANE_COUNT = lane_count;
             // This first pass runs with a zero rate only to fill VSSP and VSPP, which the next two
             // lines and the second pass read.
-            this.CalculateVideoTiming(active_width, active_height, 0, pixel_format, mipi_rane, vsync, hsync, vbp, vfp, hbp, hfp);
+            this.CalculateVideoTiming(active_width, active_height, 0, pixel_format, lane_count, vsync, hsync, vbp, vfp, hbp, hfp);
             // Example: width 1000, height 500, hsync 10, hbp 20, hfp 30, vsync 2, vbp 10, vfp 8,
             // format 0 on four lanes give VSSP 1060 and VSPP 274540. At 60 fps that is 16.536, so
             // the transmit clock is 132.288.
@@ -56,7 +56,6 @@ namespace PLL_Editor.Model
             // The search gets the transmit clock divided by eight again, which is tvc_clock.
             VCLKMItem vclkm = new VCLKMItem(TMP_CALCULATED_TX_CLOCK_FREQ / 8.0);
             GenPLL = new(vclkm.Frequency, vclkm.PLLValues, DATATYPE.VCLKM);
-            double actual_vclk = GenPLL.Frequency * 8.0;
             double mipi_rate = GenPLL.Frequency * 8.0;
 
             // A zero or NaN rate keeps the first-pass timing values and marks both results NaN.
@@ -67,7 +66,7 @@ namespace PLL_Editor.Model
             }
             else
             {
-                this.CalculateVideoTiming(active_width, active_height, mipi_rate, pixel_format, mipi_rane, vsync, hsync, vbp, vfp, hbp, hfp);
+                this.CalculateVideoTiming(active_width, active_height, mipi_rate, pixel_format, lane_count, vsync, hsync, vbp, vfp, hbp, hfp);
             }
         }
 
@@ -76,27 +75,25 @@ namespace PLL_Editor.Model
         /// Uses the given rate without a divider search, so GenPLL is not set and the limit of 16
         /// does not apply.
         /// </summary>
-        public NvVideoTiming(double MIPIRate, int active_width, int active_height, float input_fps, int pixel_format, int mipi_rane, int vsync, int hsync, int vbp, int vfp, int hbp, int hfp)
+        public NvVideoTiming(double MIPIRate, int active_width, int active_height, float input_fps, int pixel_format, int lane_count, int vsync, int hsync, int vbp, int vfp, int hbp, int hfp)
         {
             this.ACTIVE_WIDTH = active_width;
             this.ACTIVE_HEIGHT = active_height;
             this.PIXEL_FORMAT = pixel_format;
-            this.LANE_COUNT = mipi_rane;
+            this.LANE_COUNT = lane_count;
             this.TARGET_FPS = input_fps;
-            this.CalculateVideoTiming(active_width, active_height, 0, pixel_format, mipi_rane, vsync, hsync, vbp, vfp, hbp, hfp);
+            this.CalculateVideoTiming(active_width, active_height, 0, pixel_format, lane_count, vsync, hsync, vbp, vfp, hbp, hfp);
             double tvc_clock = (double)(VSSP + VSPP) * input_fps / 1000.0 / 1000.0;
             TMP_CALCULATED_TX_CLOCK_FREQ = tvc_clock * 8.0;
 
-            double mipi_rate = MIPIRate;
-
-            if (mipi_rate == 0 || double.IsNaN(mipi_rate))
+            if (MIPIRate == 0 || double.IsNaN(MIPIRate))
             {
                 CLOCK_FREQ = double.NaN;
                 TMP_CALCULATED_FPS = double.NaN;
             }
             else
             {
-                this.CalculateVideoTiming(active_width, active_height, mipi_rate, pixel_format, mipi_rane, vsync, hsync, vbp, vfp, hbp, hfp);
+                this.CalculateVideoTiming(active_width, active_height, MIPIRate, pixel_format, lane_count, vsync, hsync, vbp, vfp, hbp, hfp);
             }
         }
         /// <summary>
@@ -120,15 +117,15 @@ namespace PLL_Editor.Model
             this.PIXEL_FORMAT = pixel_format;
         }
 
-        public float GetMIPIRate(int totalPixel, int pixel_format, int mipi_rane, float fps)
+        public float GetMIPIRate(int totalPixel, int pixel_format, int lane_count, float fps)
         {
             if (pixel_format == 1)
             {
-                return (float)((totalPixel * fps * 3f * 8f) / mipi_rane);
+                return (totalPixel * fps * 3f * 8f) / lane_count;
             }
             else
             {
-                return (float)((totalPixel * fps * 1f * 8f) / mipi_rane) / 1000 * 1000;
+                return (totalPixel * fps * 1f * 8f) / lane_count / 1000 * 1000;
             }
         }
 
@@ -136,7 +133,7 @@ namespace PLL_Editor.Model
         /// Returns false when VSPP, HSIP or DEIP comes out zero or negative. The fields are written
         /// either way.
         /// </summary>
-        public bool CalculateVideoTiming(int active_width, int active_height, double mipi_rate, int pixel_format, int mipi_rane, int vsync, int hsync, int vbp, int vfp, int hbp, int hfp)
+        public bool CalculateVideoTiming(int active_width, int active_height, double mipi_rate, int pixel_format, int lane_count, int vsync, int hsync, int vbp, int vfp, int hbp, int hfp)
         {
             //mipi rate : 1レーンあたり
             //clk : active width, active heightが与えられたときのドットクロック・ピクセルクロック
@@ -146,25 +143,25 @@ namespace PLL_Editor.Model
             // With a zero lane count both counts are infinite.
             if (pixel_format == 1)
             {
-                characterCount = (double)6 / mipi_rane;
-                characterCountUnit = characterCount - (double)1;
+                characterCount = (double)6 / lane_count;
+                characterCountUnit = characterCount - 1;
             }
             else
             {
-                characterCount = (double)4 / mipi_rane;
-                characterCountUnit = characterCount - (double)1;
+                characterCount = (double)4 / lane_count;
+                characterCountUnit = characterCount - 1;
             }
             // Line length in characters. With format 0 on four lanes it reduces to hsync + hbp +
             // width + hfp.
             double eachCharactorTotal_hsw = hsync * characterCount;
             double eachCharactorTotal_hbp = hbp * characterCount;
-            double eachCharactorTotal_width = hfp * characterCount + (double)active_width * characterCountUnit;
+            double eachCharactorTotal_width = hfp * characterCount + active_width * characterCountUnit;
             double eachCharactorTotal_hs = eachCharactorTotal_hsw + eachCharactorTotal_hbp + (double)active_width + eachCharactorTotal_width;
 
-            double tvc_clock = (mipi_rate / (double)8);
+            double tvc_clock = mipi_rate / 8;
             // Reads VSSP and VSPP as left before this call, since they are recomputed below. A
             // zero rate with both at zero gives NaN.
-            double hs_clock = tvc_clock * (double)1000.0 * (double)1000.0 / (double)(VSSP + VSPP);
+            double hs_clock = tvc_clock * 1000.0 * 1000.0 / (VSSP + VSPP);
 
             CLOCK_FREQ = mipi_rate;
             // Example: 132.288 / 8 * 1e6 / 275600 = 60.
