@@ -79,15 +79,15 @@ namespace PLL_Editor.Model
                     {
                         // Kept when the PLL clock lies in [600, 1200], CPM in [1, 256], 25 * CPM /
                         // M in [5, 333] and 25 * CPM * N / M in [600, 1200].
-                        int Tmp_CPM = (int)(frequency * preOut * ((double)mDiv / (double)nDiv) * ((double)1 / (double)25));
+                        int Tmp_CPM = (int)(frequency * preOut * ((double)mDiv / (double)nDiv) * (1 / (double)Constants.sourceFreq_spartan));
 
                         //VCLKの制限
                         if (
                             //PLLCK制限
                             600 <= frequency * preOut * mDiv / nDiv && frequency * preOut * mDiv / nDiv <= 1200 &&
                             1 <= Tmp_CPM && Tmp_CPM <= 256 &&
-                           5 <= (25 * Tmp_CPM) / (double)mDiv && (25 * Tmp_CPM) / (double)mDiv <= 333 &&
-                           600 <= 25f * ((float)(Tmp_CPM * nDiv) / (float)mDiv) && 25f * ((float)(Tmp_CPM * nDiv) / (float)mDiv) <= 1200
+                           5 <= (Constants.sourceFreq_spartan * Tmp_CPM) / (double)mDiv && (Constants.sourceFreq_spartan * Tmp_CPM) / (double)mDiv <= 333 &&
+                           600 <= Constants.sourceFreq_spartan * ((float)(Tmp_CPM * nDiv) / (float)mDiv) && Constants.sourceFreq_spartan * ((float)(Tmp_CPM * nDiv) / (float)mDiv) <= 1200
                             )
                         {
 
@@ -104,7 +104,7 @@ namespace PLL_Editor.Model
             foreach ((int preOut, int mDiv, int nDiv) in list)
             {
 
-                int Tmp_CPM = (int)(frequency * preOut * ((double)mDiv / (double)nDiv) * ((double)1 / (double)25));
+                int Tmp_CPM = (int)(frequency * preOut * ((double)mDiv / (double)nDiv) * (1 / (double)Constants.sourceFreq_spartan));
 
                 // Example candidate: frequency 100, preOut 8, M = N = 4 give CPM 32 and 25 * 32 *
                 // 4 / (4 * 8) = 100 exactly.
@@ -164,7 +164,7 @@ namespace PLL_Editor.Model
             // after 64. A frequency below 1 truncates to 0 and throws DivideByZeroException.
             int count_start = 4800 / (int)frequency;
 
-            for (int COUNT = count_start; 1200 >= frequency * (double)COUNT / 8.0; COUNT++)
+            for (int COUNT = count_start; 1200 >= frequency * COUNT / 8.0; COUNT++)
             {
                 if (COUNT % 8 == 0 && COUNT != 0 && COUNT <= 1024)
                 {
@@ -194,13 +194,13 @@ namespace PLL_Editor.Model
                     for (int nDiv = 16; nDiv <= 512; nDiv++)
                     {
                         //テーブルからCPMを計算
-                        int Tmp_CPM = (int)(frequency * ((double)preOut / 8.0) * ((double)mDiv / (double)nDiv) * ((double)8.0 / (double)20.0));
+                        int Tmp_CPM = (int)(frequency * (preOut / 8.0) * ((double)mDiv / (double)nDiv) * (8.0 / Constants.sourceFreq_artix));
 
                         //vclkmの制限を確認
                         if (//PLLCK制限
-                            600 <= frequency * ((double)preOut / 8.0) * ((double)mDiv / (double)nDiv) && frequency * ((double)preOut / 8.0) * ((double)mDiv / (double)nDiv) <= 1200 &&
+                            600 <= frequency * (preOut / 8.0) * ((double)mDiv / (double)nDiv) && frequency * (preOut / 8.0) * ((double)mDiv / (double)nDiv) <= 1200 &&
                             16 <= Tmp_CPM && Tmp_CPM <= 512 && //Post PLL制限
-                            600 <= 20f * ((Tmp_CPM * nDiv) / (mDiv * 8.0)) && 20f * ((Tmp_CPM * nDiv) / (mDiv * 8.0)) <= 1200
+                            600 <= Constants.sourceFreq_artix * ((Tmp_CPM * nDiv) / (mDiv * 8.0)) && Constants.sourceFreq_artix * ((Tmp_CPM * nDiv) / (mDiv * 8.0)) <= 1200
                             )
                         {
                             list.Add(new(preOut, mDiv, nDiv));
@@ -216,7 +216,7 @@ namespace PLL_Editor.Model
             foreach ((int preOut, int mDiv, int nDiv) in list)
             {
                 //テーブルからCPMを計算
-                int Tmp_CPM = (int)(frequency * ((double)preOut / 8.0) * ((double)mDiv / (double)nDiv) * ((double)8.0 / (double)20.0));
+                int Tmp_CPM = (int)(frequency * (preOut / 8.0) * ((double)mDiv / (double)nDiv) * (8.0 / Constants.sourceFreq_artix));
 
                 //予測した周波数を計算
                 double Tmp_Freq = CalcurateFrequency_artix(Tmp_CPM, mDiv, nDiv, preOut);
@@ -292,7 +292,7 @@ namespace PLL_Editor.Model
             int count_start = 1 / (int)(tvc_rate);
 
             // Keeps only 16, 32, 48 and 64, and only where rate * COUNT / 8 stays within 1200.
-            for (int COUNT = count_start; 1200 >= tvc_rate * (double)COUNT / 8.0; COUNT += 1)
+            for (int COUNT = count_start; 1200 >= tvc_rate * COUNT / 8.0; COUNT += 1)
             {
                 //CLK128未満はTVCRATE1-TVCRATE16を使用すれば良い
                 if (COUNT != 0 && COUNT <= 64 && COUNT % 16 == 0)
@@ -308,12 +308,12 @@ namespace PLL_Editor.Model
                 {
                     for (int nDiv = 16; nDiv <= 512; nDiv++)
                     {
-                        int Tmp_CPM = (int)(tvc_rate * ((double)preOut / 8.0) * ((double)mDiv / (double)nDiv) * ((double)8.0 / (double)20.0));
+                        int Tmp_CPM = (int)(tvc_rate * (preOut / 8.0) * ((double)mDiv / (double)nDiv) * (8.0 / Constants.sourceFreq_artix));
 
                         if (//PLLCK制限
-                            600 <= tvc_rate * ((double)preOut / 8.0) * ((double)mDiv / (double)nDiv) && tvc_rate * ((double)preOut / 8.0) * ((double)mDiv / (double)nDiv) <= 1200 &&
+                            600 <= tvc_rate * (preOut / 8.0) * ((double)mDiv / (double)nDiv) && tvc_rate * (preOut / 8.0) * ((double)mDiv / (double)nDiv) <= 1200 &&
                             16 <= Tmp_CPM && Tmp_CPM <= 512 && //Post PLL制限
-                            600 <= 20f * ((Tmp_CPM * nDiv) / (mDiv * 8.0)) && 20f * ((Tmp_CPM * nDiv) / (mDiv * 8.0)) <= 1200
+                            600 <= Constants.sourceFreq_artix * ((Tmp_CPM * nDiv) / (mDiv * 8.0)) && Constants.sourceFreq_artix * ((Tmp_CPM * nDiv) / (mDiv * 8.0)) <= 1200
                             )
                         {
                             list.Add(new(preOut, mDiv, nDiv));
@@ -334,7 +334,7 @@ namespace PLL_Editor.Model
             {
 
                 //テーブルからCPMを計算
-                int Tmp_CPM = (int)(tvc_rate * ((double)preOut / 8.0) * ((double)mDiv / (double)nDiv) * ((double)8.0 / (double)20.0));
+                int Tmp_CPM = (int)(tvc_rate * (preOut / 8.0) * ((double)mDiv / (double)nDiv) * (8.0 / Constants.sourceFreq_artix));
 
                 //予測した周波数を計算
                 double Tmp_Freq = CalcurateFrequency_artix(Tmp_CPM, mDiv, nDiv, preOut);
@@ -383,12 +383,12 @@ namespace PLL_Editor.Model
         /// </summary>
         private double CalcurateFrequency_spartan(int a, int b, int c, int d, int e)
         {
-            return 25 * (((double)(a * c) / (double)(b * d * e)));
+            return Constants.sourceFreq_spartan * (((double)(a * c) / (double)(b * d * e)));
         }
 
         private double CalcurateFrequency_spartan(int a, int b, int c, int de)
         {
-            return 25 * (((double)(a * c) / (double)(b * de)));
+            return Constants.sourceFreq_spartan * (((double)(a * c) / (double)(b * de)));
         }
 
         /// <summary>
@@ -402,7 +402,7 @@ namespace PLL_Editor.Model
         /// </summary>
         private double CalcurateFrequency_artix(int a, int b, int c, int d, int e)
         {
-            return 20 * (((double)(a * c) / (double)(b * d * e)));
+            return Constants.sourceFreq_artix * (((double)(a * c) / (double)(b * d * e)));
         }
 
         /// <summary>
@@ -410,7 +410,7 @@ namespace PLL_Editor.Model
         /// </summary>
         private double CalcurateFrequency_artix(int a, int b, int c, int de)
         {
-            return 20 * (((double)(a * c) / (double)(b * de)));
+            return Constants.sourceFreq_artix * (((double)(a * c) / (double)(b * de)));
         }
 
         /// <summary>
@@ -446,8 +446,8 @@ namespace PLL_Editor.Model
                1 <= d && d <= 256 &&
                1 <= e && e <= 1 &&
 
-               600 <= 25f * a && 25f * a <= 1200 &&
-               600 <= 25f * ((float)(a * c) / (float)b) && 25f * ((float)(a * c) / (float)b) <= 1200)
+               600 <= Constants.sourceFreq_spartan * a && Constants.sourceFreq_spartan * a <= 1200 &&
+               600 <= Constants.sourceFreq_spartan * ((float)(a * c) / (float)b) && Constants.sourceFreq_spartan * ((float)(a * c) / (float)b) <= 1200)
 
             {
                 return true;
@@ -471,8 +471,8 @@ namespace PLL_Editor.Model
                8 <= d && d <= 1024 && d % 8 == 0 &&
                1 <= e && e <= 16383 &&
 
-               600 <= 20f * a / 8.0 && 20f * a / 8.0 <= 1200 &&
-               600 <= 20f * ((float)(a * c) / (float)(b * 8)) && 20f * ((float)(a * c) / (float)(b * 8)) <= 1200)
+               600 <= Constants.sourceFreq_artix * a / 8.0 && Constants.sourceFreq_artix * a / 8.0 <= 1200 &&
+               600 <= Constants.sourceFreq_artix * ((float)(a * c) / (float)(b * 8)) && Constants.sourceFreq_artix * ((float)(a * c) / (float)(b * 8)) <= 1200)
 
             {
                 return true;
@@ -491,8 +491,8 @@ namespace PLL_Editor.Model
                8 <= b && b <= 1024 &&
                1 <= d && d <= 64 &&
                1 <= e && e <= 1 &&
-               600 <= 20f * a / 8.0 && 20f * a / 8.0 <= 1200 &&
-               600 <= 20f * ((float)(a * c) / (float)(b * 8)) && 20f * ((float)(a * c) / (float)(b * 8)) <= 1200)
+               600 <= Constants.sourceFreq_artix * a / 8.0 && Constants.sourceFreq_artix * a / 8.0 <= 1200 &&
+               600 <= Constants.sourceFreq_artix * ((float)(a * c) / (float)(b * 8)) && Constants.sourceFreq_artix * ((float)(a * c) / (float)(b * 8)) <= 1200)
             {
                 return true;
             }
