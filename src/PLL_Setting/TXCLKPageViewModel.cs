@@ -13,8 +13,8 @@ namespace PLL_Setting
         [ObservableProperty] private string inputText;
         [ObservableProperty] private TXCLKItem selectedItem;
 
-        [ObservableProperty] public int maxInputValue = 1200;
-        [ObservableProperty] public int minInputValue = 200;
+        [ObservableProperty] public int maxInputValue = Constants.MAXIMAM_FREQENCY_TXCLK;
+        [ObservableProperty] public int minInputValue = Constants.MINIMAM_FREQENCY_TXCLK;
 
         /// <summary>
         /// Loads the stored TXCLK entries and shows them highest frequency first.
@@ -88,7 +88,7 @@ namespace PLL_Setting
             {
                 // Accepts 200 to 1200 with at most three decimals, for example 250.125 passes
                 // because rounding to three decimals keeps it, while 250.1255 fails.
-                if(value >= 200 && value <= 1200 && Math.Round(value, 3) == value)
+                if(value >= Constants.MINIMAM_FREQENCY_TXCLK && value <= Constants.MAXIMAM_FREQENCY_TXCLK && Math.Round(value, 3) == value)
                     return true;
                 else
                     return false;

@@ -13,8 +13,8 @@ namespace PLL_Setting
         [ObservableProperty] private string inputText;
         [ObservableProperty] private VCLKMItem selectedItem;
 
-        [ObservableProperty] public int maxInputValue = 1200;
-        [ObservableProperty] public int minInputValue = 1;
+        [ObservableProperty] public int maxInputValue = Constants.MAXIMAM_FREQENCY_VCLKM;
+        [ObservableProperty] public int minInputValue = Constants.MINIMAM_FREQENCY_VCLKM;
 
         /// <summary>
         /// Loads the stored VCLKM entries and shows them highest frequency first.
@@ -87,7 +87,7 @@ namespace PLL_Setting
             {
                 // Accepts 1 to 1200 with at most three decimals, for example 1.005 passes and
                 // 1.0005 fails.
-                if (value >= 1 && value <= 1200 && Math.Round(value, 3) == value)
+                if (value >= Constants.MINIMAM_FREQENCY_VCLKM && value <= Constants.MAXIMAM_FREQENCY_VCLKM && Math.Round(value, 3) == value)
                     return true;
                 else
                     return false;

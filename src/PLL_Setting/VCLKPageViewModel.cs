@@ -13,9 +13,9 @@ namespace PLL_Setting
         string inputText;
         public ObservableCollection<VCLKItem> VCLKList { get; private set; } = [];
         [ObservableProperty]
-        public int maxInputValue = 200;
+        public int maxInputValue = Constants.MAXIMAM_FREQENCY_VCLK;
         [ObservableProperty]
-        public int minInputValue = 80;
+        public int minInputValue = Constants.MINIMAM_FREQENCY_VCLK;
         [ObservableProperty]
         private VCLKItem selectedItem;
         public VCLKPageViewModel()
