@@ -4,8 +4,6 @@ using System.Collections.ObjectModel;
 using System.Windows;
 
 using Application = System.Windows.Application;
-using System.CodeDom.Compiler;
-using System.Diagnostics.CodeAnalysis;
 using System.Collections.Generic;
 using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.Input;

@@ -1,6 +1,3 @@
-using System.Security;
-using System.Security.Cryptography;
-
 namespace PLL_Editor.Model
 {
     internal static class IniConstants

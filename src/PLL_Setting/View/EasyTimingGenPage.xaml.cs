@@ -1,5 +1,4 @@
 using PLL_Editor.Model;
-using System.Runtime.CompilerServices;
 using System.Windows;
 using System.Windows.Controls;
 
